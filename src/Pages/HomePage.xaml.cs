@@ -1,0 +1,44 @@
+using System;
+using Seltarel.Base.Models;
+using Seltarel.FX.Services;
+using Seltarel.FX.PageModels;
+using FreshMvvm;
+using Plugin.Settings.Abstractions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Seltarel.FX.Pages
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class HomePage : ContentPage
+	{
+		public HomePage()
+		{
+			InitializeComponent();
+
+            listView.ItemSelected += async (sender, args) =>
+            {     
+                // Taps during a pull-to-refresh are dropped; IsRefreshing mirrors IsBusy through
+                // the two-way binding.
+                if (listView.IsRefreshing)
+                    return;
+                
+                if (listView.SelectedItem == null)
+                    return;
+
+                try
+                {
+                    await (Application.Current.MainPage as MasterDetailPage).PushPage(typeof(ShowDetailPageModel), (args.SelectedItem as Session).ShowId);
+                }
+                finally
+                {
+                    // Clearing the selection re-raises ItemSelected with a null item, which the
+                    // null check above ignores; clearing also lets the same session be tapped
+                    // again.
+                    listView.SelectedItem = null;
+                }
+
+            };
+		}
+	}
+}
