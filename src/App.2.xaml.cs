@@ -62,6 +62,9 @@ namespace Seltarel.FX
             resources.Add("GrayButtonStyle", ButtonStyle("#606060", "#ffffff", 18d, true));
             resources.Add("ActiveButtonStyle", ButtonStyle("#f67a3c", "#ffffff", 13d, true));
 
+            resources.Add("Gray-200", Color.FromHex("#E2E2E2"));
+            resources.Add("Primary", Color.FromHex("#F67A3C"));
+
             Resources = resources;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using Seltarel.Base.Models;
-using Seltarel.FX.Services;
 using Seltarel.FX.PageModels;
 using FreshMvvm;
 using Plugin.Settings.Abstractions;

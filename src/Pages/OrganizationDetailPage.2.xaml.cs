@@ -4,13 +4,18 @@ using Seltarel.Base.Converters;
 using Seltarel.Base.Helpers;
 using Seltarel.FX.Controls;
 using Seltarel.FX.Converters;
-using Seltarel.FX.ViewModels.FX;
 using Xamarin.Forms;
 
 namespace Seltarel.FX.Pages
 {
     public partial class OrganizationDetailPage : ContentPage
     {
+        // The views that the page's other parts reach by name.
+        private StackLayout disableLayout;
+        private StackLayout popupContentsLayout;
+        private StackLayout sessionsLayout;
+        private PopupLayout PopUp;
+
         public OrganizationDetailPage()
         {
             try
@@ -24,6 +29,7 @@ namespace Seltarel.FX.Pages
             {
 
             }
+            PopUp.Init(popupContentsLayout, new Thickness(15));
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 using Seltarel.Base.Models;
 
 using Seltarel.FX.PageModels;
-using Seltarel.FX.CustomElements;
 using Seltarel.FX.Converters;
 using Seltarel.FX.Helpers;
 using Seltarel.FX.Controls;
@@ -17,11 +16,6 @@ namespace Seltarel.FX.Pages
 	public partial class OrganizationDetailPage : ContentPage
     {
         private Session _CurrentRatedSession;
-
-		public OrganizationDetailPage ()
-		{
-			InitializeComponent ();
-		}
 
         public void LoadSessions(OrganizationDetailPageModel pageModel)
         {

@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace Seltarel.Base.Data
+{
+    public interface ISQLiteService
+    {
+        SQLiteAsyncConnection GetConnection();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Seltarel.Base.Models
+{
+    public class GalleryImage
+    {
+        public string ImageUrl { get; set; }
+    }
+}
