@@ -112,7 +112,7 @@ namespace Platform
 
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            throw new NotSupportedException("The stand-in platform has no isolated storage.");
+            return new StandInStorage();
         }
 
         public void OpenUriAction(Uri uri)
