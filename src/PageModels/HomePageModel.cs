@@ -179,7 +179,7 @@ namespace Seltarel.FX.PageModels
                 await LoadSessions();
                 // ContinueWith reloads the list whether the portal update succeeded or failed, so
                 // the list always reflects whatever the database now holds.
-                await service.UpdateDatabaseAsync().ContinueWith(antecedent => LoadSessions());
+                await service.UpdateDatabaseAsync().ContinueWith(antecedent => LoadSessions()).Unwrap();
             }
             finally
             {
