@@ -18,18 +18,5 @@ namespace FreshMvvm
                 _instances[(typeof(T), name)] = instance;
             }
         }
-
-        public T Resolve<T>(string name) where T : class
-        {
-            lock (_lock)
-            {
-                if (_instances.TryGetValue((typeof(T), name), out var instance))
-                {
-                    return (T)instance;
-                }
-            }
-
-            throw new InvalidOperationException("Nothing registered for " + typeof(T).FullName + " with name '" + name + "'.");
-        }
     }
 }

@@ -11,22 +11,10 @@ namespace Plugin.Settings.Abstractions
 
         DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null);
 
-        int GetValueOrDefault(string key, int defaultValue, string fileName = null);
-
-        bool GetValueOrDefault(string key, bool defaultValue, string fileName = null);
-
         bool AddOrUpdateValue(string key, string value, string fileName = null);
 
         bool AddOrUpdateValue(string key, Guid value, string fileName = null);
 
         bool AddOrUpdateValue(string key, DateTime value, string fileName = null);
-
-        bool AddOrUpdateValue(string key, int value, string fileName = null);
-
-        bool AddOrUpdateValue(string key, bool value, string fileName = null);
-
-        void Remove(string key, string fileName = null);
-
-        void Clear(string fileName = null);
     }
 }
