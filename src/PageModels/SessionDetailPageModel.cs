@@ -70,8 +70,8 @@ namespace Seltarel.FX.PageModels
 
         /// <summary>
         /// Guards against re-entry itself, since Init calls Execute directly. Session is assigned
-        /// only after the query returns. The finally block re-enables the command even if the query
-        /// throws.
+        /// only after the query returns and its show, organization and theater are attached. The
+        /// finally block re-enables the command even if the query throws.
         /// </summary>
         public async Task ExecuteLoadSessionCommand(string sessionId)
         {
@@ -83,6 +83,9 @@ namespace Seltarel.FX.PageModels
                 App12Database database = new App12Database();
                 var session = await database.GetItemAsync<Session>(s => s.Id == sessionId);
                 
+                session.Show = await database.GetItemAsync<Show>(s => s.ShowId == session.ShowId);
+                session.Organization = await database.GetItemAsync<Organization>(o => o.Id == session.OrganizationId);
+                session.Theater = await database.GetItemAsync<Theater>(o => o.Id == session.TheaterId);
                 Session = session;
             }
             finally
