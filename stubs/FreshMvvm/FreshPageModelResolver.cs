@@ -37,8 +37,8 @@ namespace FreshMvvm
             var model = (FreshBasePageModel)Activator.CreateInstance(type);
             var page = (Page)Activator.CreateInstance(pageType);
 
-            page.BindingContext = model;
             model.CurrentPage = page;
+            page.BindingContext = model;
             model.WireEvents(page);
             model.Init(data);
 
