@@ -15,9 +15,13 @@ namespace Example
 {
     public static class Program
     {
-        public static async Task Main(string[] args)
+        public static void Main(string[] args)
         {
-            StandInPlatform.Init();
+            StandInPlatform.Run(() => Start(args));
+        }
+
+        static async Task Start(string[] args)
+        {
             if (args.Length > 0)
                 Settings.PortalBaseAddress = args[0];
 

@@ -1,6 +1,7 @@
 // Phone platform stand-in for Xamarin.Forms 5.0.0.2662: sets up Device and DependencyService so pages, navigation and timers work with no phone.
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -33,6 +34,14 @@ namespace Platform
 
                 _initialized = true;
             }
+        }
+
+        // Runs main on this thread as the phone's main thread: awaits inside it, and main-thread calls
+        // from other threads, come back to this thread one at a time until main's task ends.
+        public static void Run(Func<Task> main)
+        {
+            Init();
+            StandInMainThread.Run(main);
         }
 
         internal static void RecordOpenedUri(Uri uri)

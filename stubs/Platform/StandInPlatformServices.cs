@@ -20,7 +20,7 @@ namespace Platform
         // Timers started by StartTimer, kept here so they are not collected while they run.
         private static readonly HashSet<Timer> RunningTimers = new HashSet<Timer>();
 
-        public bool IsInvokeRequired => false;
+        public bool IsInvokeRequired => StandInMainThread.Current != null && !StandInMainThread.Current.IsCurrentThread;
 
         public string RuntimePlatform => StandInPlatform.RuntimePlatform;
 
@@ -28,7 +28,14 @@ namespace Platform
 
         public void BeginInvokeOnMainThread(Action action)
         {
-            action();
+            if (StandInMainThread.Current == null)
+            {
+                action();
+            }
+            else
+            {
+                StandInMainThread.Current.Post(_ => action(), null);
+            }
         }
 
         public Ticker CreateTicker()
@@ -125,6 +132,29 @@ namespace Platform
         {
         }
 
+        // Runs the callback on the main thread and waits for it.
+        private bool Invoke(Func<bool> callback)
+        {
+            if (StandInMainThread.Current == null)
+            {
+                return callback();
+            }
+
+            var result = new TaskCompletionSource<bool>();
+            StandInMainThread.Current.Post(_ =>
+            {
+                try
+                {
+                    result.SetResult(callback());
+                }
+                catch (Exception e)
+                {
+                    result.SetException(e);
+                }
+            }, null);
+            return result.Task.GetAwaiter().GetResult();
+        }
+
         // Calls the callback after each interval, on a pool thread, for as long as it returns true.
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
@@ -134,7 +164,7 @@ namespace Platform
                 var again = false;
                 try
                 {
-                    again = callback();
+                    again = Invoke(callback);
                 }
                 finally
                 {

@@ -22,7 +22,7 @@ namespace Seltarel.FX.Tests
         }
 
         [Fact]
-        public async Task UpdateNextSessions_MergesShowsAndSessions_AndOnlyInsertsOrganizations()
+        public void UpdateNextSessions_MergesShowsAndSessions_AndOnlyInsertsOrganizations() => TestApp.Run(async () =>
         {
             var database = await EmptyStore();
             await database.RefreshShowsAsync(new[] { new Show { ShowId = "S1", Name = "Old name", Genres = "Circ" } });
@@ -47,10 +47,10 @@ namespace Seltarel.FX.Tests
             Assert.Equal(new[] { "E2", "E3" }, (await database.GetItemsAsync<Session>(s => s.ShowId == "S2")).Select(s => s.Id).OrderBy(id => id));
             Assert.Equal("Old group", (await database.GetItemAsync<Organization>(o => o.Id == "O1")).Name);
             Assert.Equal("Second group", (await database.GetItemAsync<Organization>(o => o.Id == "O2")).Name);
-        }
+        });
 
         [Fact]
-        public async Task RefreshMethods_UpdateKnownRowsInsertNewOnes_AndLeaveTheRest()
+        public void RefreshMethods_UpdateKnownRowsInsertNewOnes_AndLeaveTheRest() => TestApp.Run(async () =>
         {
             var database = await EmptyStore();
             await database.RefreshShowsAsync(new[] { new Show { ShowId = "S1", Name = "One" }, new Show { ShowId = "S2", Name = "Two" } });
@@ -63,6 +63,6 @@ namespace Seltarel.FX.Tests
             Assert.Equal(new[] { "One again", "Two", "Three" }, shows);
             var theaters = (await database.GetItemsAsync<Theater, string>(t => true, t => t.Id)).Select(t => t.Name);
             Assert.Equal(new[] { "New hall", "Second hall" }, theaters);
-        }
+        });
     }
 }

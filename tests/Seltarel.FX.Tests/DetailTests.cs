@@ -70,7 +70,7 @@ namespace Seltarel.FX.Tests
         }
 
         [Fact]
-        public async Task ShowDetail_FromHome_ShowsTheShowAndItsSessionsByOrganization_AndOpensAnOrganization()
+        public void ShowDetail_FromHome_ShowsTheShowAndItsSessionsByOrganization_AndOpensAnOrganization() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -90,10 +90,10 @@ namespace Seltarel.FX.Tests
             Tap(page, "ORG-2");
             var organization = await Opened<OrganizationDetailPage>(app);
             Assert.Equal("Associació Els Follets de Vic", ((OrganizationDetailPageModel)organization.BindingContext).Organization.Name);
-        }
+        });
 
         [Fact]
-        public async Task BothDetails_ListSessionsSinceTheFirstDayOfLastMonth_ShowDetailOfEveryShowSharingTheReferenceCode_ByOrganization()
+        public void BothDetails_ListSessionsSinceTheFirstDayOfLastMonth_ShowDetailOfEveryShowSharingTheReferenceCode_ByOrganization() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var firstOfLastMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
@@ -127,10 +127,10 @@ namespace Seltarel.FX.Tests
             Assert.Equal(new[] { "La lluna i el gripau", "Cançons de butxaca" }, texts.Where(t => t == "La lluna i el gripau" || t == "Cançons de butxaca").Distinct());
             Assert.Contains("CUT-IN", texts);
             Assert.DoesNotContain("CUT-OUT", texts);
-        }
+        });
 
         [Fact]
-        public async Task OrganizationDetail_ShowsItsShowsContactAndGallery_OpensEachLink_AndOpensAShow()
+        public void OrganizationDetail_ShowsItsShowsContactAndGallery_OpensEachLink_AndOpensAShow() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -156,10 +156,10 @@ namespace Seltarel.FX.Tests
             Tap(page, "SHOW-03");
             var show = await Opened<ShowDetailPage>(app);
             Assert.Equal("El drac que no volia volar", ((ShowDetailPageModel)show.BindingContext).Show.Name);
-        }
+        });
 
         [Fact]
-        public async Task OrganizationContact_ShowsOnlyTheLinksThatAreSet_AndNoGalleryWithoutImages()
+        public void OrganizationContact_ShowsOnlyTheLinksThatAreSet_AndNoGalleryWithoutImages() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -169,10 +169,10 @@ namespace Seltarel.FX.Tests
             var links = Tappable(page, p => p is string).Select(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().First().CommandParameter);
             Assert.Equal(new object[] { "tel:972 000 333", "mailto:info@gradesorra.example.org", "https://www.instagram.com/gradesorra.example" }, links);
             Assert.False(((OrganizationDetailPageModel)page.BindingContext).ImageGalleryExists);
-        }
+        });
 
         [Fact]
-        public async Task SessionDetail_PushedWithASessionId_ShowsTheSessionAndItsShow()
+        public void SessionDetail_PushedWithASessionId_ShowsTheSessionAndItsShow() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -189,10 +189,10 @@ namespace Seltarel.FX.Tests
             var session = ((SessionDetailPageModel)page.BindingContext).Session;
             Assert.Equal("Teatre del Sucre Vell", session.Theater.Name);
             Assert.Equal("Associació Els Follets de Vic", session.Organization.Name);
-        }
+        });
 
         [Fact]
-        public async Task RateFromShowDetail_PastSessionsOnly_StoresTheScoreAndPostsItToThePortal()
+        public void RateFromShowDetail_PastSessionsOnly_StoresTheScoreAndPostsItToThePortal() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -210,10 +210,10 @@ namespace Seltarel.FX.Tests
             var rate = await Rated("SES-04", 3);
             Assert.Equal(("SES-04", 3, "Android"), ((string)rate["SessionId"], (int)rate["Score"], (string)rate["DeviceOS"]));
             Assert.Null(rate["Latitude"]);
-        }
+        });
 
         [Fact]
-        public async Task RateFromOrganizationDetail_SendsThePositionWhenTheGeolocatorGivesOne()
+        public void RateFromOrganizationDetail_SendsThePositionWhenTheGeolocatorGivesOne() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             Environment.SetEnvironmentVariable("GEOLOCATOR_POSITION", "41.93,2.25");
@@ -226,6 +226,6 @@ namespace Seltarel.FX.Tests
 
             var rate = await Rated("SES-05", 5);
             Assert.Equal(("SES-05", 5, "41.93", "2.25"), ((string)rate["SessionId"], (int)rate["Score"], (string)rate["Latitude"], (string)rate["Longitude"]));
-        }
+        });
     }
 }

@@ -36,7 +36,7 @@ namespace Seltarel.FX.Tests
         }
 
         [Fact]
-        public async Task MapFromHome_WithAPosition_CentresThere_AndAPinOpensItsOrganization()
+        public void MapFromHome_WithAPosition_CentresThere_AndAPinOpensItsOrganization() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             Environment.SetEnvironmentVariable("GEOLOCATOR_POSITION", "41.39,2.17");
@@ -59,10 +59,10 @@ namespace Seltarel.FX.Tests
             var detail = await TestApp.Until(() => TestApp.CurrentPage(app), p => p is OrganizationDetailPage);
             await TestApp.Idle(app);
             Assert.Equal("ORG-2", ((OrganizationDetailPageModel)detail.BindingContext).Organization.Id);
-        }
+        });
 
         [Fact]
-        public async Task MapFromTheMenu_WithoutAPosition_KeepsTheStartingRegion_AndShowsTheWarningUntilClosed()
+        public void MapFromTheMenu_WithoutAPosition_KeepsTheStartingRegion_AndShowsTheWarningUntilClosed() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -86,10 +86,10 @@ namespace Seltarel.FX.Tests
             close.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(close);
 
             Assert.False(warning.IsVisible);
-        }
+        });
 
         [Fact]
-        public async Task Pins_AreOnePerAddress_TheFirstTheaterThereWins_LabelledWithItsOwnersName()
+        public void Pins_AreOnePerAddress_TheFirstTheaterThereWins_LabelledWithItsOwnersName() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var data = TestApp.LoadData();
@@ -109,6 +109,6 @@ namespace Seltarel.FX.Tests
                 map.Pins.Select(p => p.Label));
             Assert.Equal(new Position(41.9301, 2.2549), map.Pins[1].Position);
             Assert.Equal(new Position(41.5, 1.9), map.Pins[2].Position);
-        }
+        });
     }
 }

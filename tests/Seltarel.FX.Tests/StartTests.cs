@@ -15,7 +15,7 @@ namespace Seltarel.FX.Tests
     public class StartTests
     {
         [Fact]
-        public async Task FirstStart_StoresThePortalsNextSessions_AndHomeListsThemInDateOrder()
+        public void FirstStart_StoresThePortalsNextSessions_AndHomeListsThemInDateOrder() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
 
@@ -32,10 +32,10 @@ namespace Seltarel.FX.Tests
             Assert.All(home.Sessions, s => Assert.NotNull(s.Show?.Name));
             Assert.Equal("Grup de Teatre La Baldufa Blava", home.Sessions[0].Organization.Name);
             Assert.Equal("Teatre de l'Escorxador Vell", home.Sessions[0].Theater.Name);
-        }
+        });
 
         [Fact]
-        public async Task NewVersion_RecreatesTheTables_AndResetsTheLastUpdate_SameVersionKeepsThem()
+        public void NewVersion_RecreatesTheTables_AndResetsTheLastUpdate_SameVersionKeepsThem() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             await TestApp.Start();
@@ -53,10 +53,10 @@ namespace Seltarel.FX.Tests
             await TestApp.Idle(app);
             Assert.True(Settings.LastUpdatedDate < DateTime.Now);
             Assert.Equal(5, (await database.GetItemsAsync<Show>()).Count());
-        }
+        });
 
         [Fact]
-        public async Task HomeRefresh_BringsInWhatChangedSinceTheLastUpdate_AndLeavesTheRest()
+        public void HomeRefresh_BringsInWhatChangedSinceTheLastUpdate_AndLeavesTheRest() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -78,6 +78,6 @@ namespace Seltarel.FX.Tests
             Assert.Contains(home.Sessions, s => s.Id == "SES-NEW" && s.Show.Name == "El drac que ja vola");
             Assert.Equal("Cançons de butxaca", home.Sessions.First(s => s.ShowId == "SHOW-04").Show.Name);
             Assert.Equal(8, home.Sessions.Count);
-        }
+        });
     }
 }

@@ -109,6 +109,11 @@ namespace Seltarel.FX.Tests
         }
 
         /// <summary>
+        /// Runs a test on the stand-in platform's main thread, as the app runs on a phone's.
+        /// </summary>
+        public static void Run(Func<Task> test) => StandInPlatform.Run(test);
+
+        /// <summary>
         /// Starts the app on the current device as the example does, and waits for home to load.
         /// </summary>
         public static async Task<App> Start()
