@@ -37,10 +37,10 @@ namespace FreshMvvm
             var model = (FreshBasePageModel)Activator.CreateInstance(type);
             var page = (Page)Activator.CreateInstance(pageType);
 
-            page.BindingContext = model;
             model.CurrentPage = page;
             model.WireEvents(page);
             model.Init(data);
+            page.BindingContext = model;
 
             return page;
         }
