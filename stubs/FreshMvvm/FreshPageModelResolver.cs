@@ -41,6 +41,7 @@ namespace FreshMvvm
             page.BindingContext = model;
             model.WireEvents(page);
             model.Init(data);
+            page.BindingContext = model;
 
             return page;
         }
