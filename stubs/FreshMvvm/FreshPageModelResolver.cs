@@ -15,16 +15,6 @@ namespace FreshMvvm
         // looked up in the page model's assembly.
         public static Page ResolvePageModel(Type type, object data)
         {
-            if (type == null)
-            {
-                throw new ArgumentNullException(nameof(type));
-            }
-
-            if (!typeof(FreshBasePageModel).IsAssignableFrom(type))
-            {
-                throw new ArgumentException("Type " + type.FullName + " is not a FreshBasePageModel.", nameof(type));
-            }
-
             var pageName = type.FullName.Replace("PageModel", "Page");
             var pageType = type.Assembly.GetType(pageName);
             if (pageType == null)
@@ -38,7 +28,6 @@ namespace FreshMvvm
             var page = (Page)Activator.CreateInstance(pageType);
 
             model.CurrentPage = page;
-            page.BindingContext = model;
             model.WireEvents(page);
             model.Init(data);
             page.BindingContext = model;

@@ -60,7 +60,7 @@ namespace Seltarel.FX.Tests
         }
 
         [Fact]
-        public async Task Menu_ListsTheGroupsAndItems_AndEachItemShowsItsPage()
+        public void Menu_ListsTheGroupsAndItems_AndEachItemShowsItsPage() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -82,10 +82,10 @@ namespace Seltarel.FX.Tests
 
             Assert.IsType<HomePage>(await Choose(app, "HomePageModel"));
             Assert.Single(((NavigationPage)TestApp.Root(app).Detail).Navigation.NavigationStack);
-        }
+        });
 
         [Fact]
-        public async Task ShowsByDate_MarksTheDaysWithSessions_ListsTheChosenDay_AndOpensTheShow()
+        public void ShowsByDate_MarksTheDaysWithSessions_ListsTheChosenDay_AndOpensTheShow() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -108,10 +108,10 @@ namespace Seltarel.FX.Tests
 
             var show = await ChooseRow<ShowDetailPageModel>(app, page, group[0]);
             Assert.Equal("SHOW-02", (await TestApp.Until(() => show.Show, s => s != null)).ShowId);
-        }
+        });
 
         [Fact]
-        public async Task ShowsByDate_ADayWithoutSessions_ListsTheTenNearestLaterOnes()
+        public void ShowsByDate_ADayWithoutSessions_ListsTheTenNearestLaterOnes() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -134,10 +134,10 @@ namespace Seltarel.FX.Tests
             await TestApp.Idle(app);
             Assert.False(model.NotSessionsFound);
             Assert.Equal("SES-06", model.SessionGroups.Single().Single().Id);
-        }
+        });
 
         [Fact]
-        public async Task ShowsByGenre_ThePopupsChoiceListsThatGenresShows_AndOpensTheShow()
+        public void ShowsByGenre_ThePopupsChoiceListsThatGenresShows_AndOpensTheShow() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -162,10 +162,10 @@ namespace Seltarel.FX.Tests
 
             var show = await ChooseRow<ShowDetailPageModel>(app, page, model.Shows[1]);
             Assert.Equal("SHOW-02", (await TestApp.Until(() => show.Show, s => s != null)).ShowId);
-        }
+        });
 
         [Fact]
-        public async Task GenreList_HoldsEachGenreOnce_WhateverTheSpacingOfTheShowsGenres()
+        public void GenreList_HoldsEachGenreOnce_WhateverTheSpacingOfTheShowsGenres() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var data = TestApp.LoadData();
@@ -177,10 +177,10 @@ namespace Seltarel.FX.Tests
 
             Assert.Equal(new[] { "Circ", "Dansa", "Música", "Teatre", "Titelles" }, model.AvailableGenres);
             Assert.Equal(new[] { "Cançons de butxaca", "Malabars a la plaça" }, model.Shows.Select(s => s.Name));
-        }
+        });
 
         [Fact]
-        public async Task ShowsAToZ_FiltersByTheTypedText_ListsAllAgainWhenEmpty_AndOpensTheShow()
+        public void ShowsAToZ_FiltersByTheTypedText_ListsAllAgainWhenEmpty_AndOpensTheShow() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -195,10 +195,10 @@ namespace Seltarel.FX.Tests
 
             var show = await ChooseRow<ShowDetailPageModel>(app, page, ((ShowSearchListPageModel)page.BindingContext).Shows[0]);
             Assert.Equal("SHOW-04", (await TestApp.Until(() => show.Show, s => s != null)).ShowId);
-        }
+        });
 
         [Fact]
-        public async Task GroupsAToZ_FiltersByTheTypedText_ListsAllAgainWhenEmpty_AndOpensTheGroup()
+        public void GroupsAToZ_FiltersByTheTypedText_ListsAllAgainWhenEmpty_AndOpensTheGroup() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -213,10 +213,10 @@ namespace Seltarel.FX.Tests
 
             var group = await ChooseRow<OrganizationDetailPageModel>(app, page, ((OrganizationSearchListPageModel)page.BindingContext).Organizations[2]);
             Assert.Equal("ORG-1", (await TestApp.Until(() => group.Organization, o => o != null)).Id);
-        }
+        });
 
         [Fact]
-        public async Task SearchLists_MatchAPartOfTheName_WhateverItsCase()
+        public void SearchLists_MatchAPartOfTheName_WhateverItsCase() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -230,10 +230,10 @@ namespace Seltarel.FX.Tests
             var groups = await Choose(app, "OrganizationSearchListPageModel");
             await Type(app, groups, "de TEATRE");
             Assert.Equal(new[] { "Grup de Teatre La Baldufa Blava" }, Names(groups));
-        }
+        });
 
         [Fact]
-        public async Task Information_ButtonsSwitchTheTabs_ContactImagesOpenTheirUri()
+        public void Information_ButtonsSwitchTheTabs_ContactImagesOpenTheirUri() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -256,6 +256,6 @@ namespace Seltarel.FX.Tests
                 tap.SendTapped(image);
                 Assert.Equal(new Uri((string)tap.CommandParameter), StandInPlatform.OpenedUris.Last());
             }
-        }
+        });
     }
 }
