@@ -61,10 +61,15 @@ namespace Seltarel.FX.Tests
 
         /// <summary>
         /// Waits for the score stored on the device, then returns the rating the portal received.
+        /// The store is read without blocking the main thread, which the store's own writes need.
         /// </summary>
         static async Task<JsonObject> Rated(string sessionId, int score)
         {
-            await TestApp.Until(() => new App12Database().GetItemAsync<Session>(s => s.Id == sessionId).Result.Score, s => s == score);
+            for (var waited = 0; (await new App12Database().GetItemAsync<Session>(s => s.Id == sessionId)).Score != score; waited += 50)
+            {
+                Assert.True(waited < 20000, "The score was never stored.");
+                await Task.Delay(50);
+            }
             return JsonNode.Parse(await new HttpClient().GetStringAsync(TestApp.Address + "api/Rate")).AsArray()
                 .Select(r => r.AsObject()).Last(r => (string)r["DeviceId"] == Settings.DeviceId.ToString());
         }
