@@ -36,35 +36,43 @@ namespace Example
                 var words = line.Trim().Split(' ', 2);
                 var argument = words.Length > 1 ? words[1] : "";
                 var page = Screen.CurrentPage(root);
-                switch (words[0])
+                try
                 {
-                    case "menu":
-                        root.IsPresented = true;
-                        break;
-                    case "tap":
-                        screen.Taps[int.Parse(argument) - 1]();
-                        break;
-                    case "row":
-                        screen.Rows[int.Parse(argument) - 1]();
-                        break;
-                    case "pin":
-                        screen.Pins[int.Parse(argument) - 1].SendTap();
-                        break;
-                    case "type":
-                        page.FindByName<ListView>("listView").HeaderElement.LogicalChildren
-                            .SelectMany(Descendants).OfType<Entry>().First().Text = argument;
-                        break;
-                    case "day":
-                        page.FindByName<ListView>("listView").HeaderElement.LogicalChildren
-                            .SelectMany(Descendants).OfType<XamForms.Controls.Calendar>().First()
-                            .SelectDate(DateTime.ParseExact(argument, "yyyy-MM-dd", CultureInfo.InvariantCulture));
-                        break;
-                    case "back":
-                        await ((NavigationPage)root.Detail).PopAsync();
-                        break;
-                    default:
-                        Console.WriteLine("gestures: menu, tap N, row N, pin N, type TEXT, day YYYY-MM-DD, back");
-                        continue;
+                    switch (words[0])
+                    {
+                        case "menu":
+                            root.IsPresented = true;
+                            break;
+                        case "tap":
+                            screen.Taps[int.Parse(argument) - 1]();
+                            break;
+                        case "row":
+                            screen.Rows[int.Parse(argument) - 1]();
+                            break;
+                        case "pin":
+                            screen.Pins[int.Parse(argument) - 1].SendTap();
+                            break;
+                        case "type":
+                            page.FindByName<ListView>("listView").HeaderElement.LogicalChildren
+                                .SelectMany(Descendants).OfType<Entry>().First().Text = argument;
+                            break;
+                        case "day":
+                            page.FindByName<ListView>("listView").HeaderElement.LogicalChildren
+                                .SelectMany(Descendants).OfType<XamForms.Controls.Calendar>().First()
+                                .SelectDate(DateTime.ParseExact(argument, "yyyy-MM-dd", CultureInfo.InvariantCulture));
+                            break;
+                        case "back":
+                            await ((NavigationPage)root.Detail).PopAsync();
+                            break;
+                        default:
+                            Console.WriteLine("gestures: menu, tap N, row N, pin N, type TEXT, day YYYY-MM-DD, back");
+                            continue;
+                    }
+                }
+                catch (Exception e) when (e is ArgumentOutOfRangeException || e is FormatException || e is InvalidOperationException)
+                {
+                    Console.WriteLine($"no such thing on this screen: {line}");
+                    continue;
                 }
                 screen = await Show(root);
             }
