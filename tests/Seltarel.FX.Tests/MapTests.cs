@@ -17,11 +17,8 @@ namespace Seltarel.FX.Tests
     /// </summary>
     public class MapTests
     {
-        static IEnumerable<Element> Descendants(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
-
         static T Find<T>(Element root, Func<T, bool> match = null) where T : Element =>
-            Descendants(root).OfType<T>().First(e => match == null || match(e));
+            TestApp.Descendants(root).OfType<T>().First(e => match == null || match(e));
 
         static bool Shows(Image image, string file) => (image.Source as FileImageSource)?.File == file;
 

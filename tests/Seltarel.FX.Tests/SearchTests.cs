@@ -34,11 +34,8 @@ namespace Seltarel.FX.Tests
             return TestApp.CurrentPage(app);
         }
 
-        static IEnumerable<Element> Descendants(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
-
         static T InHeader<T>(Page page) =>
-            Descendants(page.FindByName<ListView>("listView").HeaderElement).OfType<T>().First();
+            TestApp.Descendants(page.FindByName<ListView>("listView").HeaderElement).OfType<T>().First();
 
         static List<string> Names(Page page) =>
             ((IEnumerable)page.FindByName<ListView>("listView").ItemsSource).Cast<object>()
@@ -239,7 +236,7 @@ namespace Seltarel.FX.Tests
             var app = await TestApp.Start();
             var page = await Choose(app, "InformationPageModel", "1");
             var model = (InformationPageModel)page.BindingContext;
-            var buttons = Descendants(page).OfType<Button>().ToList();
+            var buttons = TestApp.Descendants(page).OfType<Button>().ToList();
 
             buttons[2].SendClicked();
             Assert.True(model.ContactsSelected && !model.InfoSelected);
@@ -248,7 +245,7 @@ namespace Seltarel.FX.Tests
             model.ShowTabCommand.Execute("no tab");
             Assert.True(model.InfoSelected && !model.HistorySelected);
 
-            var images = Descendants(page).OfType<Image>().Where(i => i.GestureRecognizers.Count > 0).ToList();
+            var images = TestApp.Descendants(page).OfType<Image>().Where(i => i.GestureRecognizers.Count > 0).ToList();
             Assert.Equal(7, images.Count);
             foreach (var image in images)
             {

@@ -124,6 +124,9 @@ namespace Seltarel.FX.Tests
             return app;
         }
 
+        public static IEnumerable<Element> Descendants(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
+
         public static Pages.MasterDetailPage Root(App app) => (Pages.MasterDetailPage)app.MainPage;
 
         public static Page CurrentPage(App app) => ((NavigationPage)Root(app).Detail).CurrentPage;
