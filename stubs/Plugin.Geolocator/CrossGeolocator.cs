@@ -24,8 +24,6 @@ namespace Plugin.Geolocator
 
         public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
         {
-            token?.ThrowIfCancellationRequested();
-
             if (!TryReadPosition(out var position))
             {
                 throw new InvalidOperationException("geolocation disabled");
@@ -45,19 +43,9 @@ namespace Plugin.Geolocator
             }
 
             var parts = text.Split(',');
-            if (parts.Length != 2)
-            {
-                return false;
-            }
-
-            const NumberStyles style = NumberStyles.Float;
-            if (!double.TryParse(parts[0].Trim(), style, CultureInfo.InvariantCulture, out var latitude)
-                || !double.TryParse(parts[1].Trim(), style, CultureInfo.InvariantCulture, out var longitude))
-            {
-                return false;
-            }
-
-            if (double.IsNaN(latitude) || double.IsNaN(longitude) || double.IsInfinity(latitude) || double.IsInfinity(longitude))
+            if (parts.Length != 2
+                || !double.TryParse(parts[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
+                || !double.TryParse(parts[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
             {
                 return false;
             }

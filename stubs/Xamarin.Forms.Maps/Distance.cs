@@ -16,10 +16,5 @@ namespace Xamarin.Forms.Maps
         {
             return new Distance(meters);
         }
-
-        public static Distance FromKilometers(double kilometers)
-        {
-            return new Distance(kilometers * 1000.0);
-        }
     }
 }

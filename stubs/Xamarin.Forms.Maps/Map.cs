@@ -1,5 +1,4 @@
 // Stand-in for the Xamarin.Forms.Maps package (map renderer stand-in): a map view that draws nothing and keeps its pins and region.
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
@@ -15,15 +14,6 @@ namespace Xamarin.Forms.Maps
 
         private readonly ObservableCollection<Pin> _pins = new ObservableCollection<Pin>();
         private MapSpan _visibleRegion;
-
-        public Map()
-        {
-        }
-
-        public Map(MapSpan region)
-        {
-            _visibleRegion = region ?? throw new ArgumentNullException(nameof(region));
-        }
 
         public bool HasScrollEnabled
         {
@@ -49,11 +39,6 @@ namespace Xamarin.Forms.Maps
 
         public void MoveToRegion(MapSpan mapSpan)
         {
-            if (mapSpan == null)
-            {
-                throw new ArgumentNullException(nameof(mapSpan));
-            }
-
             _visibleRegion = mapSpan;
             OnPropertyChanged(nameof(VisibleRegion));
         }

@@ -8,9 +8,6 @@ namespace Xamarin.Forms.Maps
         public static readonly BindableProperty LabelProperty =
             BindableProperty.Create(nameof(Label), typeof(string), typeof(Pin), null);
 
-        public static readonly BindableProperty AddressProperty =
-            BindableProperty.Create(nameof(Address), typeof(string), typeof(Pin), null);
-
         public static readonly BindableProperty PositionProperty =
             BindableProperty.Create(nameof(Position), typeof(Position), typeof(Pin), default(Position));
 
@@ -20,12 +17,6 @@ namespace Xamarin.Forms.Maps
         {
             get { return (string)GetValue(LabelProperty); }
             set { SetValue(LabelProperty, value); }
-        }
-
-        public string Address
-        {
-            get { return (string)GetValue(AddressProperty); }
-            set { SetValue(AddressProperty, value); }
         }
 
         public Position Position

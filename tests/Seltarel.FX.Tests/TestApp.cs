@@ -71,7 +71,6 @@ namespace Seltarel.FX.Tests
                     start.ArgumentList.Add(arg);
                 File.Copy(Path.Combine(RepoRoot, "stubs", "PortalServer", "sample-data.json"), DataFile, true);
                 _portal = Process.Start(start);
-                _portal.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (PortalOutput) PortalOutput.Add(e.Data); };
                 _portal.BeginOutputReadLine();
                 AppDomain.CurrentDomain.ProcessExit += (sender, e) => _portal.Kill(true);
                 using (var client = new HttpClient())
@@ -92,8 +91,6 @@ namespace Seltarel.FX.Tests
                 throw new InvalidOperationException("The portal stand-in did not start.");
             }
         }
-
-        public static readonly List<string> PortalOutput = new List<string>();
 
         /// <summary>
         /// Points the app at a new empty data folder and the portal stand-in, with the sample data
