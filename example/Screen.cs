@@ -78,6 +78,9 @@ namespace Example
                         Line(depth + 1, $"[pin {Pins.Count}] {pin.Label}");
                     }
                     return;
+                case XamForms.Controls.Calendar calendar:
+                    Line(depth, "calendar, days with sessions: " + string.Join(" ", (calendar.SpecialDates ?? new List<XamForms.Controls.SpecialDate>()).Select(d => d.Date.ToString("yyyy-MM-dd"))));
+                    return;
                 case ListView list:
                     WalkList(list, depth);
                     return;
