@@ -1,4 +1,3 @@
-using System.Linq;
 using Seltarel.FX.Controls;
 using Xamarin.Forms;
 
@@ -13,7 +12,8 @@ namespace Seltarel.FX.Helpers
         public static void ShowPopup(Page page, string title, View contents, View disableLayout, string message = null,
             double heightRatio = 0.5, string acceptButtonText = null, string closeButtonText = null)
         {
-            var popupLayout = FindPopupLayout(page as ContentPage);
+            // The pages that open popups hold their content in a PopupLayout.
+            var popupLayout = (PopupLayout)((ContentPage)page).Content;
             var popup = new StackLayout
             {
                 BackgroundColor = Color.White,
@@ -36,11 +36,6 @@ namespace Seltarel.FX.Helpers
 
             disableLayout.IsVisible = true;
             popupLayout.ShowPopup(popup, contents, popup.Children.Count - 1);
-        }
-
-        static PopupLayout FindPopupLayout(ContentPage page)
-        {
-            return page.Content as PopupLayout ?? page.Content.LogicalChildren.OfType<PopupLayout>().First();
         }
     }
 }
