@@ -1,7 +1,8 @@
 // The start: plays the phone's part for the app on the stand-in platform, creates the real App
 // against the portal address given as its argument, and prints what the current screen shows.
 // Each line read from standard input is a user's gesture on that screen:
-//   menu (open the menu), tap N, row N, pin N, type TEXT, day YYYY-MM-DD, back.
+//   menu (open the menu), tap N, row N, pin N, type TEXT, day YYYY-MM-DD, refresh (pull the
+//   list down), back.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -61,15 +62,19 @@ namespace Example
                                 .SelectMany(Descendants).OfType<XamForms.Controls.Calendar>().First()
                                 .SelectDate(DateTime.ParseExact(argument, "yyyy-MM-dd", CultureInfo.InvariantCulture));
                             break;
+                        case "refresh":
+                            page.FindByName<ListView>("listView").SendRefreshing();
+                            break;
                         case "back":
                             await ((NavigationPage)root.Detail).PopAsync();
                             break;
                         default:
-                            Console.WriteLine("gestures: menu, tap N, row N, pin N, type TEXT, day YYYY-MM-DD, back");
+                            Console.WriteLine("gestures: menu, tap N, row N, pin N, type TEXT, day YYYY-MM-DD, refresh, back");
                             continue;
                     }
                 }
-                catch (Exception e) when (e is ArgumentOutOfRangeException || e is FormatException || e is InvalidOperationException)
+                catch (Exception e) when (e is ArgumentOutOfRangeException || e is FormatException || e is InvalidOperationException
+                    || e is NullReferenceException)
                 {
                     Console.WriteLine($"no such thing on this screen: {line}");
                     continue;

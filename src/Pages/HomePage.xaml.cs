@@ -18,7 +18,7 @@ namespace Seltarel.FX.Pages
             listView.ItemSelected += async (sender, args) =>
             {     
                 // Taps during a pull-to-refresh are dropped; IsRefreshing mirrors IsBusy through
-                // the two-way binding.
+                // the one-way binding.
                 if (listView.IsRefreshing)
                     return;
                 

@@ -5,6 +5,7 @@ using Seltarel.Base.Data;
 using Seltarel.Base.Helpers;
 using Seltarel.Base.Models;
 using Seltarel.FX.PageModels;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Seltarel.FX.Tests
@@ -72,8 +73,14 @@ namespace Seltarel.FX.Tests
             session["LastUpdated"] = changedAt;
             TestApp.SaveData(data);
 
-            var home = (HomePageModel)TestApp.CurrentPage(app).BindingContext;
-            await home.ExecuteRefreshCommand();
+            var page = TestApp.CurrentPage(app);
+            var home = (HomePageModel)page.BindingContext;
+            var list = page.FindByName<ListView>("listView");
+            list.SendRefreshing();
+            await TestApp.Idle(app);
+
+            Assert.False(list.IsRefreshing);
+            Assert.False(home.IsBusy);
 
             Assert.Contains(home.Sessions, s => s.Id == "SES-NEW" && s.Show.Name == "El drac que ja vola");
             Assert.Equal("Cançons de butxaca", home.Sessions.First(s => s.ShowId == "SHOW-04").Show.Name);
