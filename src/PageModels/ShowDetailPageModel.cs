@@ -221,9 +221,9 @@ namespace Seltarel.FX.PageModels
         {
             get { return _openUrlCommand ??
                     (_openUrlCommand =
-                    new Command(
-                        () => ExecuteOpenUrlCommand(""),
-                        () => { return !CurrentPage.IsBusy; }
+                    new Command<string>(
+                        param => ExecuteOpenUrlCommand(param),
+                        (param) => { return !CurrentPage.IsBusy; }
                     ));
             }
         }
@@ -236,7 +236,7 @@ namespace Seltarel.FX.PageModels
             }
             catch (Exception ex)
             {
-                Message = String.Format("Error", ex.Message);
+                Message = String.Format("Error: {0}", ex.Message);
             }
         }
 

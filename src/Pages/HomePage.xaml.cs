@@ -17,10 +17,14 @@ namespace Seltarel.FX.Pages
 
             listView.ItemSelected += async (sender, args) =>
             {     
-                // Taps during a pull-to-refresh are dropped; IsRefreshing mirrors IsBusy through
-                // the one-way binding.
+                // Taps during a pull-to-refresh are dropped, and their selection cleared so the
+                // same session can be tapped later; IsRefreshing mirrors IsBusy through the
+                // one-way binding.
                 if (listView.IsRefreshing)
+                {
+                    listView.SelectedItem = null;
                     return;
+                }
                 
                 if (listView.SelectedItem == null)
                     return;

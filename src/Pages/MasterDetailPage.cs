@@ -52,7 +52,7 @@ namespace Seltarel.FX.Pages
             // Pages that already are containers are shown as they are. Any other page is wrapped
             // so the modal gets its own navigation bar.
             if (page is NavigationPage || 
-                page is MasterDetailPage || 
+                page is Xamarin.Forms.MasterDetailPage || 
                 page is TabbedPage)
             {
                 return page;
@@ -70,7 +70,7 @@ namespace Seltarel.FX.Pages
         {
             if (modal)
             {
-                return Navigation.PushModalAsync(CreateContainerPageSafe(page));
+                return Navigation.PushModalAsync(CreateContainerPageSafe(page), animate);
             }
             else
             {

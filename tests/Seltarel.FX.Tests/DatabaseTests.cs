@@ -22,7 +22,7 @@ namespace Seltarel.FX.Tests
         }
 
         [Fact]
-        public void UpdateNextSessions_MergesShowsAndSessions_AndOnlyInsertsOrganizations() => TestApp.Run(async () =>
+        public void UpdateNextSessions_MergesShowsAndSessions_OnceEach_AndOnlyInsertsOrganizations_AndReportsAFailedWrite() => TestApp.Run(async () =>
         {
             var database = await EmptyStore();
             await database.RefreshShowsAsync(new[] { new Show { ShowId = "S1", Name = "Old name", Genres = "Circ" } });
@@ -35,6 +35,8 @@ namespace Seltarel.FX.Tests
                 new NextSession { SessionId = "E1", ShowId = "S1", ShowName = "New name", OrganizationId = "O1", OrganizationName = "New group", Date = date },
                 new NextSession { SessionId = "E2", ShowId = "S2", ShowName = "First entry", ShowCompany = "Cia", OrganizationId = "O2", OrganizationName = "Second group", Date = date },
                 new NextSession { SessionId = "E3", ShowId = "S2", ShowName = "Second entry", OrganizationId = "O2", Date = date.AddDays(1) },
+                new NextSession { SessionId = "E2", ShowId = "S2", OrganizationId = "O2", Date = date.AddDays(2) },
+                new NextSession { SessionId = "E4", ShowId = "S3", ShowName = "Same group", OrganizationId = "O2", OrganizationName = "Other name", Date = date },
             });
 
             var known = await database.GetItemAsync<Show>(s => s.ShowId == "S1");
@@ -47,6 +49,11 @@ namespace Seltarel.FX.Tests
             Assert.Equal(new[] { "E2", "E3" }, (await database.GetItemsAsync<Session>(s => s.ShowId == "S2")).Select(s => s.Id).OrderBy(id => id));
             Assert.Equal("Old group", (await database.GetItemAsync<Organization>(o => o.Id == "O1")).Name);
             Assert.Equal("Second group", (await database.GetItemAsync<Organization>(o => o.Id == "O2")).Name);
+            Assert.Equal(date.AddDays(2), (await database.GetItemAsync<Session>(s => s.Id == "E2")).Date);
+            Assert.Equal("Same group", (await database.GetItemAsync<Show>(s => s.ShowId == "S3")).Name);
+
+            // A write that fails (here a session without an id) reaches the caller.
+            await Assert.ThrowsAnyAsync<Exception>(() => database.UpdateNextSessions(new List<NextSession> { new NextSession { ShowId = "S4", OrganizationId = "O1" } }));
         });
 
         [Fact]

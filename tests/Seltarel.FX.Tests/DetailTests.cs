@@ -75,7 +75,7 @@ namespace Seltarel.FX.Tests
         }
 
         [Fact]
-        public void ShowDetail_FromHome_ShowsTheShowAndItsSessionsByOrganization_AndOpensAnOrganization() => TestApp.Run(async () =>
+        public void ShowDetail_FromHome_ShowsTheShowAndItsSessionsByOrganization_OpensALink_AndOpensAnOrganization() => TestApp.Run(async () =>
         {
             TestApp.FreshDevice();
             var app = await TestApp.Start();
@@ -85,6 +85,8 @@ namespace Seltarel.FX.Tests
             var page = await Opened<ShowDetailPage>(app);
             Assert.Equal(new[] { "La lluna i el gripau", "Cia. Fil de Seda", "Titelles, Música", "De 3 a 8 anys", "50 minuts" }, Texts(page).Take(5));
             Assert.Contains("<p>Un gripau somiador vol tocar la lluna. Titelles de taula i cançons en directe.</p>", Texts(page));
+            ((ShowDetailPageModel)page.BindingContext).OpenUrlCommand.Execute("https://filseda.example.org");
+            Assert.Equal("https://filseda.example.org", StandInPlatform.OpenedUris.Last().OriginalString);
 
             Click(page, "SESSIONS");
             var texts = Texts(page);

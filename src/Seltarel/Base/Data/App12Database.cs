@@ -259,22 +259,24 @@ namespace Seltarel.Base.Data
                     show.Company = nextSession.ShowCompany;
 
                     // Organisations are only ever inserted here, never updated; an existing row
-                    // keeps its name.
-                    if ((await GetItemAsync<Organization>(o => o.Id == nextSession.OrganizationId)) == null)
+                    // keeps its name, and one already queued in this pass is not queued again.
+                    if (newOrgs.FirstOrDefault(o => o.Id == nextSession.OrganizationId) == null &&
+                        (await GetItemAsync<Organization>(o => o.Id == nextSession.OrganizationId)) == null)
                     {
                         newOrgs.Add(new Organization { Id = nextSession.OrganizationId, Name = nextSession.OrganizationName, });
                     }
                 }
 
-                // Sessions are looked up for every entry, so two entries with the same SessionId
-                // both land in a list and the second write wins.
-                var session = await GetItemAsync<Session>(s => s.Id == nextSession.SessionId);
+                // Sessions are looked up for every entry, and one already queued as new in this
+                // pass is reused, so two entries with the same SessionId are written once and the
+                // second entry's values win.
+                var session = newSessions.FirstOrDefault(s => s.Id == nextSession.SessionId) ?? await GetItemAsync<Session>(s => s.Id == nextSession.SessionId);
                 if (session == null)
                 {
                     session = new Session();
                     newSessions.Add(session);
                 }
-                else
+                else if (!newSessions.Contains(session))
                 {
                     updatedSessions.Add(session);
                 }
@@ -290,8 +292,7 @@ namespace Seltarel.Base.Data
             {
                 try
                 {
-                    // Any failure here is swallowed, so later lists in the batch are skipped
-                    // without the caller knowing.
+                    // A failure here skips the later lists in the batch and reaches the caller.
                     await _connection.UpdateAllAsync(updatedSessions, true);
                     await _connection.UpdateAllAsync(updatedShows, true);
                     await _connection.InsertAllAsync(newSessions, true);
@@ -300,7 +301,7 @@ namespace Seltarel.Base.Data
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
             }
         }
