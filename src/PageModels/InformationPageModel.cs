@@ -21,7 +21,7 @@ namespace Seltarel.FX.PageModels {
             ExecuteShowTabCommand((string)initData);
         }
 
-        int _activeTab {
+        int ActiveTab {
             get { return _currentTab; }
             set {
                 if(_currentTab == value) {
@@ -31,13 +31,13 @@ namespace Seltarel.FX.PageModels {
                 RaisePropertyChanged(nameof(InfoSelected));
                 RaisePropertyChanged(nameof(HistorySelected));
                 RaisePropertyChanged(nameof(ContactsSelected));
-                RaisePropertyChanged(nameof(_activeTab));
+                RaisePropertyChanged(nameof(ActiveTab));
             }
         }
 
-        public bool InfoSelected => _activeTab == TAB_INFO;
-        public bool HistorySelected => _activeTab == TAB_HISTORY;
-        public bool ContactsSelected => _activeTab == TAB_CONTACTS;
+        public bool InfoSelected => ActiveTab == TAB_INFO;
+        public bool HistorySelected => ActiveTab == TAB_HISTORY;
+        public bool ContactsSelected => ActiveTab == TAB_CONTACTS;
         
         #region ShowTab
 
@@ -53,7 +53,7 @@ namespace Seltarel.FX.PageModels {
             if(!Int32.TryParse(selectedTab, out activeTab)) {
                 activeTab = TAB_INFO;
             }
-            _activeTab = activeTab;
+            ActiveTab = activeTab;
         }
 
         #endregion

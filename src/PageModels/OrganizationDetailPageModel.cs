@@ -102,9 +102,9 @@ namespace Seltarel.FX.PageModels {
             foreach(var show in shows) {
 
                 //Fetching the sessios in separate query.
-                var responedSessions = await database.GetItemsAsync<Session, DateTime>(s => s.ShowId == show.ShowId, d => d.Date);
+                var showSessions = await database.GetItemsAsync<Session, DateTime>(s => s.ShowId == show.ShowId, d => d.Date);
 
-                foreach(var session in responedSessions) {
+                foreach(var session in showSessions) {
 
                     // referenceDate is the first day of the previous month. On 15 March it is 1
                     // February, and in January AddMonths rolls back to 1 December of the year

@@ -42,16 +42,16 @@ namespace Seltarel.FX.PageModels
             }
         }
 
-        ObservableCollection<Theater> _Theaters;
+        ObservableCollection<Theater> _theaters;
         public ObservableCollection<Theater> Theaters
         {
-            get { return _Theaters; }
+            get { return _theaters; }
             private set
             {
                 if (object.Equals(Theaters, value))
                     return;
 
-                _Theaters = value;
+                _theaters = value;
                 RaisePropertyChanged(() => Theaters);
             }
         }
@@ -132,13 +132,13 @@ namespace Seltarel.FX.PageModels
             
             // Remove theaters with duplicate addresses
             List<Theater> theaters = new List<Theater>();
-            foreach (Theater Theater in Theaters)
+            foreach (Theater theater in Theaters)
             {
                 // The first theater at an address wins, by exact string equality. All theaters
                 // with a null address collapse into one.
-                if (theaters.FirstOrDefault(x => x.Address == Theater.Address) == null)
+                if (theaters.FirstOrDefault(x => x.Address == theater.Address) == null)
                 {
-                    theaters.Add(Theater);
+                    theaters.Add(theater);
                 }
             }
 

@@ -118,7 +118,7 @@ namespace Seltarel.FX.PageModels
             get
             {
                 return _loadShowsCommand ??
-                      (_loadShowsCommand = new Xamarin.Forms.Command<String>(async (param) => await ExecuteLoadsShowCommand(param),
+                      (_loadShowsCommand = new Xamarin.Forms.Command<String>(async (param) => await ExecuteLoadShowsCommand(param),
                           (param) => { return !IsBusy; }));
             }
         }
@@ -128,7 +128,7 @@ namespace Seltarel.FX.PageModels
         /// It collects their sessions from the reference date on, with show, organization and
         /// theater attached. Finally it lists each organization once.
         /// </summary>
-        public async Task ExecuteLoadsShowCommand(string showId)
+        public async Task ExecuteLoadShowsCommand(string showId)
         {
             if (IsBusy) return;
             try
@@ -139,7 +139,7 @@ namespace Seltarel.FX.PageModels
                 // notification therefore fires only for the empty lists, and the page is told to
                 // refresh through LoadSessions at the end.
                 Organizations = new List<Organization>();
-                Sessions = new List<Base.Models.Session>();
+                Sessions = new List<Session>();
                 IEnumerable<Show> shows;
                 // First day of the previous month at midnight. A day in March gives 1 February. A
                 // day in January gives 1 December of the year before.
@@ -147,8 +147,7 @@ namespace Seltarel.FX.PageModels
 
                 // Load shows first so reference code can be retrieved
                 App12Database database = new App12Database();
-                var _show = await database.GetItemAsync<Show>(s => s.ShowId == showId);
-                Show = _show;
+                Show = await database.GetItemAsync<Show>(s => s.ShowId == showId);
 
                 // Load all shows with same reference code
                 shows = await database.GetItemsAsync<Show>(s => s.ReferenceCode == Show.ReferenceCode);
@@ -157,18 +156,18 @@ namespace Seltarel.FX.PageModels
                 {
                     // Sorted by date within one show only. Sessions from several shows are
                     // appended show by show.
-                    IEnumerable<Session> sls = await database.GetItemsAsync<Session, DateTime>(s => s.ShowId == show.ShowId, d => d.Date);
+                    IEnumerable<Session> showSessions = await database.GetItemsAsync<Session, DateTime>(s => s.ShowId == show.ShowId, d => d.Date);
 
-                    foreach (Base.Models.Session Session in sls)
+                    foreach (Session session in showSessions)
                     {
                         // Compares full date and time, so sessions at or after midnight of the
                         // reference day are kept.
-                        if (Session.Date >= referenceDate)
+                        if (session.Date >= referenceDate)
                         {
-                            Session.Show = show;
-                            Session.Organization = await database.GetItemAsync<Organization>(o => o.Id == Session.OrganizationId);
-                            Session.Theater = await database.GetItemAsync<Theater>(o => o.Id == Session.TheaterId);
-                            Sessions.Add(Session);
+                            session.Show = show;
+                            session.Organization = await database.GetItemAsync<Organization>(o => o.Id == session.OrganizationId);
+                            session.Theater = await database.GetItemAsync<Theater>(o => o.Id == session.TheaterId);
+                            Sessions.Add(session);
                         }
                     }
                 }
@@ -280,8 +279,8 @@ namespace Seltarel.FX.PageModels
             var deviceId = Settings.DeviceId;
             var devicePlatform = Device.RuntimePlatform;
 
-            var du = new DatabaseUpdater(((App)App.Current).PortalId);
-            await du.SendSessionRating(session, deviceId, devicePlatform);
+            var updater = new DatabaseUpdater(((App)App.Current).PortalId);
+            await updater.SendSessionRating(session, deviceId, devicePlatform);
         }
 
         #endregion

@@ -15,7 +15,7 @@ namespace Seltarel.FX.Pages
 {
 	public partial class OrganizationDetailPage : ContentPage
     {
-        private Session _CurrentRatedSession;
+        private Session _currentRatedSession;
 
         public void LoadSessions(OrganizationDetailPageModel pageModel)
         {
@@ -191,12 +191,12 @@ namespace Seltarel.FX.Pages
                 starRatingLayout.Children.Add(CreateStarsLayout(session));
 
                 starRatingLayout.Children.Add(new Image { Source = "ic_do_you_like" });
-                TapGestureRecognizer startTapGestureRecognizer = new TapGestureRecognizer();
-                startTapGestureRecognizer.Tapped += RatingTapGesture_Tapped;
+                TapGestureRecognizer ratingTapGestureRecognizer = new TapGestureRecognizer();
+                ratingTapGestureRecognizer.Tapped += RatingTapGesture_Tapped;
                 // The recognizer has no Command, so this parameter reaches the handler only
                 // through TappedEventArgs.Parameter.
-                startTapGestureRecognizer.CommandParameter = session;
-                starRatingLayout.GestureRecognizers.Add(startTapGestureRecognizer);
+                ratingTapGestureRecognizer.CommandParameter = session;
+                starRatingLayout.GestureRecognizers.Add(ratingTapGestureRecognizer);
             }
 
             layout.Children.Add(starRatingLayout, 1, 0);
@@ -281,13 +281,13 @@ namespace Seltarel.FX.Pages
 
         private Session CurrentRatedSession
         {
-            get => _CurrentRatedSession;
+            get => _currentRatedSession;
             set
             {
                 // Tapping the same session again sets nothing and raises no PropertyChanged.
-                if (Equals(_CurrentRatedSession, value))
+                if (Equals(_currentRatedSession, value))
                     return;
-                _CurrentRatedSession = value;
+                _currentRatedSession = value;
                 OnPropertyChanged(nameof(CurrentRatedSession));
             }
         }

@@ -33,7 +33,7 @@ namespace Seltarel.FX.Pages
                     BackgroundColor = Color.White
                 };
                 
-                organizationStackLayout.Children.Add(CreateShowLayout(organization));
+                organizationStackLayout.Children.Add(CreateOrganizationLayout(organization));
 
                 // Sessions are grouped under their organization; a session whose OrganizationId
                 // matches no listed organization is not shown.
@@ -46,9 +46,9 @@ namespace Seltarel.FX.Pages
             }
         }
 
-        private View CreateShowLayout(Organization organization)
+        private View CreateOrganizationLayout(Organization organization)
         {
-            Grid showGrid = new Grid
+            Grid organizationGrid = new Grid
             {
                 Padding = new Thickness(0),
                 ColumnSpacing = 0,
@@ -56,9 +56,9 @@ namespace Seltarel.FX.Pages
             };
 
             // The title takes nine tenths of the width and the arrow one tenth.
-            showGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(9, GridUnitType.Star) });
-            showGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            showGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            organizationGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(9, GridUnitType.Star) });
+            organizationGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            organizationGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
             var tapGesture = new TapGestureRecognizer();
             // This binding has no source, so it resolves against the inherited BindingContext once
@@ -78,7 +78,7 @@ namespace Seltarel.FX.Pages
                 }
             };
             titleLayout.GestureRecognizers.Add(tapGesture);
-            showGrid.Children.Add(titleLayout);
+            organizationGrid.Children.Add(titleLayout);
 
             var arrowBackLayout = new StackLayout
             {
@@ -91,8 +91,8 @@ namespace Seltarel.FX.Pages
                 }
             };
             arrowBackLayout.GestureRecognizers.Add(tapGesture);
-            showGrid.Children.Add(arrowBackLayout,1,0);
-            return showGrid;
+            organizationGrid.Children.Add(arrowBackLayout,1,0);
+            return organizationGrid;
         }
 
         private View CreateSessionLayout(Session session)

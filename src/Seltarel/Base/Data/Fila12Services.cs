@@ -23,7 +23,7 @@ namespace Seltarel.Base.Data
         private static HttpClient _client;
         private string _portalId;
 
-        public Fila12Services(string baseUri, string PortalId)
+        public Fila12Services(string baseUri, string portalId)
         {
             if (_client == null)
             {
@@ -32,7 +32,7 @@ namespace Seltarel.Base.Data
                     BaseAddress = new Uri(baseUri)
                 };
             }
-            _portalId = PortalId;
+            _portalId = portalId;
         }
 
         /// <summary>
