@@ -38,9 +38,7 @@ namespace Seltarel.FX
                 return database.CreateDatabaseAsync(versionChanged);
             }).Wait();
 
-            // Reads PortalId through Application.Current rather than this. Inside the constructor
-            // that is this instance only if Application.Current has already been set to it.
-            var service = new DatabaseUpdater(((App)Application.Current).PortalId);
+            var service = new DatabaseUpdater(PortalId);
             
             var result = Task.Run(delegate {
                 return service.CheckChanges();

@@ -16,8 +16,6 @@ namespace Seltarel.FX.PageModels
         private Command _listPageCommand;
         private Command _refreshCommand;
 
-        private bool downloaded = false;
-
         public HomePageModel()
         {
             

@@ -123,9 +123,9 @@ namespace Seltarel.FX.PageModels
         }
 
         private static async void ExecuteOpenShowCommand(string id)
-{
-    await (Application.Current.MainPage as Pages.MasterDetailPage).PushPage(typeof(ShowDetailPageModel), id);
-}
+        {
+            await (Application.Current.MainPage as Pages.MasterDetailPage).PushPage(typeof(ShowDetailPageModel), id);
+        }
         #endregion
     }
 }

@@ -22,8 +22,7 @@ namespace Seltarel.FX.PageModels
 
         private string GetTitle()
         {
-            string title = string.Format("{0}, {1} {2} de {3}", DateTimeExtensions.DayOfWeek(Date), Date.Day, Date.MonthNameWithPreposition(), Date.Year);
-            return title;
+            return string.Format("{0}, {1} {2} de {3}", DateTimeExtensions.DayOfWeek(Date), Date.Day, Date.MonthNameWithPreposition(), Date.Year);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Seltarel.FX.Pages
         private void InitializeComponent()
         {
             Title = "Detall d'un grup Daruna";
-            BackgroundColor = Color.FromRgb(226, 226, 226);
+            BackgroundColor = Constants.COLOR_GRAY_BACKGROUND;
 
             var rootLayout = new AbsoluteLayout
             {
@@ -87,7 +87,7 @@ namespace Seltarel.FX.Pages
             rootLayout.Children.Add(popupContentsLayout);
 
             PopUp = new PopupLayout();
-            PopUp.SetValue(PopupLayout.ContentProperty, rootLayout);
+            PopUp.Content = rootLayout;
             Content = PopUp;
         }
 
@@ -181,7 +181,7 @@ namespace Seltarel.FX.Pages
 
             var tabsSeparator = new StackLayout
             {
-                BackgroundColor = Color.FromRgb(226, 226, 226),
+                BackgroundColor = Constants.COLOR_GRAY_BACKGROUND,
                 HeightRequest = 2
             };
             Grid.SetRow(tabsSeparator, 1);
@@ -195,7 +195,7 @@ namespace Seltarel.FX.Pages
             {
                 Padding = new Thickness(0),
                 Spacing = 10,
-                BackgroundColor = Color.FromRgb(226, 226, 226)
+                BackgroundColor = Constants.COLOR_GRAY_BACKGROUND
             };
             // Only one section is visible at a time. Here the visibility comes from
             // PassisSelected, and the contact section uses ContactSelected.

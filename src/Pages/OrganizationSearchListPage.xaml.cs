@@ -2,17 +2,20 @@ namespace Seltarel.FX.Pages
 {
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
+	using Seltarel.Base.Models;
+	using Seltarel.FX.PageModels;
+
 	public partial class OrganizationSearchListPage: ContentPage
 	{
 		public OrganizationSearchListPage()
 		{
-			this.InitializeComponent();
+			InitializeComponent();
 			listView.ItemSelected += async (sender, args) =>
 			{
 				// Returns early when the event comes from clearing the selection.
 				if (listView.SelectedItem == null)
 					return;
-				await (Application.Current.MainPage as MasterDetailPage).PushPage(typeof(Seltarel.FX.PageModels.OrganizationDetailPageModel), ((Seltarel.Base.Models.Organization)args.SelectedItem).Id);
+				await (Application.Current.MainPage as MasterDetailPage).PushPage(typeof(OrganizationDetailPageModel), ((Organization)args.SelectedItem).Id);
 				// Clearing the selection lets the same row be tapped again; it re-raises
 				// ItemSelected with a null item, which the null check above ignores.
 				listView.SelectedItem = null;
@@ -24,9 +27,9 @@ namespace Seltarel.FX.Pages
 		/// Every keystroke reruns the load command with the new text; an empty box passes an empty
 		/// string.
 		/// </summary>
-		private void Entry_TextChanged(System.Object sender, global::Xamarin.Forms.TextChangedEventArgs e)
+		private void Entry_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			(this.BindingContext as Seltarel.FX.PageModels.OrganizationSearchListPageModel).LoadOrganizationsCommand.Execute(e.NewTextValue);
+			(BindingContext as OrganizationSearchListPageModel).LoadOrganizationsCommand.Execute(e.NewTextValue);
 		}
 	}
 }

@@ -59,7 +59,7 @@ namespace Seltarel.Base.Data
         /// </summary>
         public async Task<IEnumerable<T>> GetItemsAsync<T>() where T : new()
         {
-            var items = new List<T>();
+            List<T> items;
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
                 items = await _connection.Table<T>().ToListAsync().ConfigureAwait(false);
@@ -70,7 +70,7 @@ namespace Seltarel.Base.Data
 
         public async Task<IEnumerable<T>> GetItemsAsync<T>(Expression<Func<T, bool>> exp) where T : new()
         {
-            var items = new List<T>();
+            List<T> items;
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
                 items = await _connection.Table<T>().Where(exp).ToListAsync().ConfigureAwait(false);
@@ -81,7 +81,7 @@ namespace Seltarel.Base.Data
 
         public async Task<IEnumerable<T>> GetItemsAsync<T, U>(Expression<Func<T, bool>> exp, Expression<Func<T, U>> order) where T : new()
         {
-            var items = new List<T>();
+            List<T> items;
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
                 items = await _connection.Table<T>().Where(exp).OrderBy(order).ToListAsync().ConfigureAwait(false);
@@ -91,12 +91,11 @@ namespace Seltarel.Base.Data
         }
 
         /// <summary>
-        /// Returns null, not the placeholder instance, when no row matches, because
-        /// FirstOrDefaultAsync overwrites it.
+        /// Returns null when no row matches.
         /// </summary>
         public async Task<T> GetItemAsync<T>(Expression<Func<T, bool>> exp) where T : new()
         {
-            var item = new T();
+            T item;
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
                 item = await _connection.Table<T>().Where(exp).FirstOrDefaultAsync().ConfigureAwait(false);
@@ -107,7 +106,7 @@ namespace Seltarel.Base.Data
 
         public async Task<T> GetFirstItemAsync<T, U>(Expression<Func<T, bool>> exp, Expression<Func<T, U>> order) where T : new()
         {
-            var item = new T();
+            T item;
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
                 item = await _connection.Table<T>().Where(exp).OrderBy(order).FirstOrDefaultAsync().ConfigureAwait(false);
@@ -122,7 +121,7 @@ namespace Seltarel.Base.Data
         /// </summary>
         public async Task<T> GetLastItemAsync<T, U>(Expression<Func<T, bool>> exp, Expression<Func<T, U>> order) where T : new()
         {
-            var item = new T();
+            T item;
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
                 item = await _connection.Table<T>().Where(exp).OrderByDescending(order).FirstOrDefaultAsync().ConfigureAwait(false);
@@ -290,19 +289,12 @@ namespace Seltarel.Base.Data
             // with the true flag, each call runs in its own transaction.
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
-                try
-                {
-                    // A failure here skips the later lists in the batch and reaches the caller.
-                    await _connection.UpdateAllAsync(updatedSessions, true);
-                    await _connection.UpdateAllAsync(updatedShows, true);
-                    await _connection.InsertAllAsync(newSessions, true);
-                    await _connection.InsertAllAsync(newShows, true);
-                    await _connection.InsertAllAsync(newOrgs, true);
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                // A failure here skips the later lists in the batch and reaches the caller.
+                await _connection.UpdateAllAsync(updatedSessions, true);
+                await _connection.UpdateAllAsync(updatedShows, true);
+                await _connection.InsertAllAsync(newSessions, true);
+                await _connection.InsertAllAsync(newShows, true);
+                await _connection.InsertAllAsync(newOrgs, true);
             }
         }
 
